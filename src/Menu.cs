@@ -60,7 +60,7 @@ public class Menu : MonoBehaviour {
 		menustate = menuStates.MAIN_MENU;
 		
 	    if(Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer) {
-	        Game.control_type = Game.gameControlTypes.BTN_CTRLS;
+	        Game.control_type = Game.gameControlTypes.TYPE1;
 	    } 
 		
 	}
@@ -167,19 +167,19 @@ public class Menu : MonoBehaviour {
 				if(GUI.Button(new Rect(250*wr, 250*hr, 170*wr, 86*hr), string.Empty, _buttonControl1)){
 					_buttonControl1.normal.background = menuImages["control1On"] as Texture2D;
 					_buttonControl2.normal.background = menuImages["control2Off"] as Texture2D;
-					Game.control_type = Game.gameControlTypes.BTN_CTRLS;
+					Game.control_type = Game.gameControlTypes.TYPE1;
 				}
 				if(GUI.Button(new Rect(430*wr, 250*hr, 170*wr, 86*hr), string.Empty, _buttonControl2)){
 					_buttonControl2.normal.background = menuImages["control2On"] as Texture2D;
 					_buttonControl1.normal.background = menuImages["control1Off"] as Texture2D;
-					Game.control_type = Game.gameControlTypes.MBL_SENSOR;
+					Game.control_type = Game.gameControlTypes.TYPE2;
 				}
 				
 				if(GUI.Button(new Rect(264*wr, 362*hr, 325*wr, 86*hr), string.Empty, _buttonStart)){
 					menustate = menuStates.GAME_PLAYING;
 					if(Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXWebPlayer || Application.platform == RuntimePlatform.WindowsPlayer 
 						|| Application.platform == RuntimePlatform.WindowsWebPlayer || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.OSXPlayer) {
-						Game.control_type = Game.gameControlTypes.NO;
+						Game.control_type = Game.gameControlTypes.KEYBOARD;
 					}
 					cf.followTransform.SendMessage("setActive", true);
 					Game.time = 70; Game.score = 0; Game.carlife = 100;
@@ -254,7 +254,7 @@ public class Menu : MonoBehaviour {
 		Texture t;
 		Rect rctl = new Rect();
 		switch(Game.control_type) {
-			case Game.gameControlTypes.BTN_CTRLS:
+			case Game.gameControlTypes.TYPE1:
 				rctl.Set(38*wr, 292*hr, 77*wr, 77*hr); CheckBtnTouches(rctl, "btnUp");
 				if((int)buttonStates["btnUp"] > -1) { t = menuImages["buttonUpOn"] as Texture; } else { t = menuImages["buttonUpOff"] as Texture; }
 				GUI.Label(rctl, t);
@@ -277,7 +277,7 @@ public class Menu : MonoBehaviour {
 				
 			break;
 			
-			case Game.gameControlTypes.MBL_SENSOR:
+			case Game.gameControlTypes.TYPE2:
 		        curAc = Vector3.Lerp(curAc, Input.acceleration-zeroAc, Time.deltaTime / smooth);
 		        GetAxisV = Mathf.Clamp(curAc.y * sensV + smooth, -1, 1);
 		        GetAxisH = Mathf.Clamp(curAc.x * sensH, -1, 1);
