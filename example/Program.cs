@@ -119,7 +119,7 @@ public static class Program
 				n[i] = float.NaN;
 		}
 		string command = w.Length == 0 ? "" : w[0] + " " + (w.Length - 1);
-		bool numbers = Array.IndexOf(n, float.NaN) < 0;
+		bool numbers = Array.IndexOf(n, float.NaN, Math.Min(w.Length, command == "axis 2" ? 2 : 1)) < 0;
 		Transform car = GameObject.Find("Main Camera").GetComponent<CameraFollow>().followTransform;
 		Transform body = car ? car.FindChild("Body") : null;
 		Collider bodyCollider = body ? body.GetComponent<Collider>() : null;
