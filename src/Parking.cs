@@ -101,6 +101,8 @@ public class Parking : MonoBehaviour {
 	{
 		cf = GameObject.Find("Main Camera").GetComponent<CameraFollow>();
 		
+		AdmobAd.Instance().InterstitialLoaded += delegate { isInterstitialLoaded = true; };
+		
 		backgroundMusic = gameObject.AddComponent<AudioSource>();
 		backgroundRoadSound = gameObject.AddComponent<AudioSource>();
 		guiSoundsSource = gameObject.AddComponent<AudioSource>();
