@@ -39,7 +39,7 @@ public class CameraFollow : MonoBehaviour {
 		// turns. Each step closes a fixed share of the gap, e.g. 0.02 × 4 = 8%.
 		transform.position = Vector3.Lerp( transform.position, goalPos, Time.deltaTime * moveSpeed );
 		
-		transform.rotation = Quaternion.Lerp( transform.rotation, followTransform.rotation, Time.deltaTime * moveSpeed );
+		transform.rotation = Quaternion.Lerp( transform.rotation, followTransform.rotation, Time.deltaTime * turnSpeed );
 		
 		transform.LookAt( followTransform.position + lookOffset );
 	}
