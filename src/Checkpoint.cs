@@ -489,14 +489,14 @@ public class Checkpoint : MonoBehaviour {
 
                 if (dir < maxAngle)
                 {
-                    angleResult = dir;
+                    angleResult = dir - minAngle;
                 }
                 else if (dir > maxAngle)
                 {
                     angleResult = maxAngle2 - dir;
                 }
 
-                angleCost = angleResult * 100f / maxAngle;
+                angleCost = angleResult * 100f / (maxAngle - minAngle);
 
                 score += (int)(angleCost * 2000 / 100);  // scorePerRCost
                 earningCoins += angleCost * 4 / 100;
