@@ -174,7 +174,8 @@ public static class Program
 		return Screen();
 	}
 
-	/// <summary>What the last frame's OnGUI drew, in order, and the status line.</summary>
+	/// <summary>What the last frame's OnGUI drew, in order, and the status line, with the wheels'
+	/// torques and steering while a car is driven.</summary>
 	static string Screen()
 	{
 		StringBuilder text = new StringBuilder();
@@ -185,6 +186,9 @@ public static class Program
 		text.AppendFormat(CultureInfo.InvariantCulture, "score {0}  time {1}  life {2}  car {3} x {4:0.0} z {5:0.0} heading {6:0}  checkpoint x {7:0.0} z {8:0.0}",
 			Game.score, Game.time, Game.carlife, car ? car.name : "none", car ? car.position.x : 0, car ? car.position.z : 0,
 			car ? car.eulerAngles.y : 0, checkpoint.position.x, checkpoint.position.z);
+		Drive drive = car ? car.GetComponent<Drive>() : null;
+		if (drive)
+			text.AppendFormat(CultureInfo.InvariantCulture, "  wheels motor {0:0} brake {1:0;-0;0} steer {2:0;-0;0}", drive.rwheelL.motorTorque, drive.rwheelL.brakeTorque, drive.fwheelL.steerAngle);
 		return text.ToString();
 	}
 }

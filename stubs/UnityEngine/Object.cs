@@ -98,7 +98,6 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal List<Component> components = new List<Component>();
-		internal bool isPrefab;
 		public string tag = "Untagged";
 		public Transform transform { get; private set; }
 
