@@ -64,7 +64,7 @@ namespace UnityEngine
 
 	public enum KeyCode { Escape, L }
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Stationary, Ended }
 
 	public struct Touch
 	{
