@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,11 @@ public class JobTests : Play
 		Assert.Equal("outsideCameraPosition", Car.name);
 		Assert.Contains("AdmobAd.LoadBannerAd SMART_BANNER BOTTOM", log.ToString());
 		Assert.Contains("AdmobAd.ShowBannerAd", log.ToString());
+
+		// Nine laps end in 15 s, each with a colour drawn from three: one at least is new.
+		List<Texture> colours = cars.ConvertAll(c => c.renderer.material.GetTexture("_MainTex"));
+		Do("wait 15");
+		Assert.Contains(Enumerable.Range(0, 4), i => cars[i].renderer.material.GetTexture("_MainTex") != colours[i]);
 	}
 
 	[Fact]

@@ -43,7 +43,7 @@ namespace UnityEngine
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
 						object value = f.GetValue(pair.Key);
-						if (f.IsNotSerialized)
+						if (f.IsDefined(typeof(NonSerializedAttribute)))
 							continue;
 						object mapped;
 						f.SetValue(pair.Value, value != null && map.TryGetValue(value, out mapped) ? mapped : value);
