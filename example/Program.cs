@@ -167,7 +167,7 @@ public static class Program
 				GameObject.Find("checkpoint").SendMessage("OnTriggerStay", bodyCollider);
 		}
 		else
-			return "not a command" + (car && car.rigidbody ? "" : " while no car is driven") + ": " + line + "\n" + Commands;
+			return (bodyCollider || Array.IndexOf(new[] { "move", "enter", "stay" }, command.Split(' ')[0]) < 0 ? "not a command: " : "no car is driven: ") + line + "\n" + Commands;
 
 		for (int i = 0; i < frames && !EngineHost.quit; i++)
 			EngineHost.RunFrame();
