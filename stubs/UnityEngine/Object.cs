@@ -31,7 +31,7 @@ namespace UnityEngine
 		/// original's hierarchy point into the clone, and each renderer gets its own materials.</summary>
 		public static Object Instantiate(Object original)
 		{
-			GameObject source = original is Component ? ((Component)original).gameObject : (GameObject)original;
+			GameObject source = (GameObject)original;
 			Dictionary<object, object> map = new Dictionary<object, object>();
 			GameObject copy = CloneTree(source, null, map);
 			foreach (KeyValuePair<object, object> pair in map)
