@@ -460,9 +460,13 @@ public class Checkpoint : MonoBehaviour {
                 float angleResult = 0f;
                 float minAngle = 0f;
                 float maxAngle2 = 0f;
-                // Reverse parking always uses the 234–303 band. Forward parking uses whichever
-                // band matched.
-                if (reverseParking)
+                // Reverse and forward parking use whichever band matched.
+                if (reverseParking && dir > 55 && dir < 114)
+                {
+                    minAngle = 55f;
+                    maxAngle2 = 114f;
+                }
+                else if (reverseParking)
                 {
                     minAngle = 234f;
                     maxAngle2 = 303f;

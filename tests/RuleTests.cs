@@ -19,19 +19,30 @@ public class RuleTests : Play
 	}
 
 	[Fact]
-	public void DoorTakesOnlyTheReverseBandsScoredAgainstTheWestBand()
+	public void DoorTakesOnlyTheReverseBandsEachScoredAgainstItself()
 	{
-		StartRound();
-		Do(ParkAt(12), "wait 3");
-		int score = Game.score, time = Game.time;
+		Assert.Equal(0, DoorParkScore(12));
+		int score = Game.score;
 		ParkAt(180);
-		ParkAt(12);
 		Assert.Equal(score, Game.score);
 
-		// 90 lies below the 234-303 band, so the angle part is negative and the floors hold.
-		ParkAt(90);
-		Assert.Equal(score + 500, Game.score);
-		Assert.Equal(time + 2, Game.time);
+		// With the time part at its cap and a whole car, time and life give 3745; 60 lies near
+		// the 55-114 band's start and 84 at its middle.
+		Assert.True(DoorParkScore(60) > 3745);
+		Assert.Equal(6000, DoorParkScore(84));
+	}
+
+	/// <summary>A round's first park, 20 s (the time part at its cap), then a try at the door at
+	/// that heading; gives what the door adds.</summary>
+	int DoorParkScore(float heading)
+	{
+		Program.Load(false);
+		Do("wait 0.02");
+		StartRound();
+		Do(ParkAt(12), "wait 20");
+		int score = Game.score;
+		ParkAt(heading);
+		return Game.score - score;
 	}
 
 	[Fact]
