@@ -44,8 +44,11 @@ public class JobTests : Play
 	[Fact]
 	public void ConfigTogglesLightsMusicAndSound()
 	{
-		Do("click _buttonConfig", "click _buttonSetLights", "click _buttonSetMusic", "click _buttonSetAudio");
+		string screen = Do("click _buttonConfig", "click _buttonSetLights", "click _buttonSetMusic", "click _buttonSetAudio");
 
+		Assert.Contains("_buttonSetLights shadows_off", screen);
+		Assert.Contains("_buttonSetMusic music_off", screen);
+		Assert.Contains("_buttonSetAudio sound_off", screen);
 		Assert.False(Game.useSun);
 		Assert.False(Game.useMusic);
 		Assert.False(GameObject.Find("parking").GetComponentsInChildren<AudioSource>()[0].isPlaying);

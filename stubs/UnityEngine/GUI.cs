@@ -22,14 +22,14 @@ namespace UnityEngine
 		public GUIStyleState active = new GUIStyleState();
 	}
 
-	/// <summary>One recorded GUI call: a button or label with its style's name and text, or a
-	/// texture with its name.</summary>
+	/// <summary>One recorded GUI call: a button or label with its style's name and text (a button
+	/// also with its style's picture, if it has one), or a texture with its name.</summary>
 	public class GUIEntry
 	{
-		public string kind, text, style;
+		public string kind, text, style, picture;
 		public Rect rect;
 
-		public override string ToString() { return kind + (style != null ? " " + style : "") + (text != "" ? " " + text : "") + " [" + rect + "]"; }
+		public override string ToString() { return kind + (style != null ? " " + style : "") + (picture != null ? " " + picture : "") + (text != "" ? " " + text : "") + " [" + rect + "]"; }
 	}
 
 	public static class GUI
@@ -40,6 +40,8 @@ namespace UnityEngine
 		public static bool Button(Rect position, string text, GUIStyle style)
 		{
 			Record("button", text == "" ? "" : "\"" + text + "\"", style.name, position);
+			if (style.normal.background)
+				EngineHost.drawing[EngineHost.drawing.Count - 1].picture = style.normal.background.name;
 			Vector2? click = EngineHost.click;
 			if (click == null || !position.Contains(click.Value))
 				return false;
