@@ -18,7 +18,9 @@ public class CameraFollow : MonoBehaviour {
 	{
 		if( !followTransform ) 
         {
-			followTransform = GameObject.FindGameObjectWithTag("Player").transform; 
+			GameObject player = GameObject.FindGameObjectWithTag("Player");
+			if( player )
+				followTransform = player.transform;
 		}
 		
 		if( !followTransform ) 

@@ -157,7 +157,7 @@ public class Checkpoint : MonoBehaviour {
                 GameObject aux = (GameObject)Instantiate(Resources.Load<GameObject>("static" + tex_name.Substring(3, 4)));
                 aux.transform.position = cf.followTransform.position;
                 aux.transform.Translate(new Vector3(0, 0.4f, 0), Space.Self);
-                aux.transform.rotation = new Quaternion(0f, 90f, 0f, 0f);
+                aux.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
                 aux.renderer.material.SetTexture("_MainTex", Resources.Load<Texture>(tex_name));
 
                 carpositionsStates[nCurrentTargetCarPosition] = CarsPositionStates.STATIC_CAR;
@@ -180,6 +180,7 @@ public class Checkpoint : MonoBehaviour {
 
                 targetArrow.GetComponent<ArrowNextDestiny>().UpdatePlayer(carLoaded.transform);
                 cf.followTransform = carLoaded.transform;
+                parkingDistance = Vector2.Distance(new Vector2(transform.position.x, transform.position.z), new Vector2(carLoaded.transform.position.x, carLoaded.transform.position.z));
 
                 carLoaded.SendMessage("setActive", true);
                 Game.isTimeOn = true;
@@ -221,6 +222,8 @@ public class Checkpoint : MonoBehaviour {
                 Transform CarAt3 = GameObject.Find("carAtDoor").transform;
                 newpj.transform.position = CarAt3.position;
                 newpj.transform.rotation = CarAt3.rotation;
+                parkingDistance = Vector2.Distance(new Vector2(transform.position.x, transform.position.z), new Vector2(newpj.transform.position.x, newpj.transform.position.z));
+                parkingTime = 0f;
 
                 short index2 = (short)UnityEngine.Random.Range(1, 4);
                 (newpj.transform.FindChild("Body")).gameObject.renderer.material.SetTexture("_MainTex", Resources.Load<Texture>("texCar" + index1.ToString() + "_" + index2.ToString()));
@@ -301,7 +304,6 @@ public class Checkpoint : MonoBehaviour {
                     transform.position = carAt3.position;
                     transform.Rotate(new Vector3(0,90,0));
 
-                    parkingDistance = Vector2.Distance(new Vector2(transform.position.x, transform.position.z), new Vector2(playerTransform.position.x, playerTransform.position.z));
                     parkingTime = 0f;
                     break;
                 // The car parked at the door checkpoint. It loses wheels, colliders and gravity so

@@ -143,7 +143,7 @@ public class JobTests : Play
 	public void DoorParkSendsTheCarOutAndPutsANewOneAtTheDoor()
 	{
 		StartRound();
-		Do(ParkAt(12), "wait 0.2");
+		Do(ParkAt(12), "wait 20");
 		Transform leaving = Car;
 		int score = Game.score;
 		ParkAt(270);
@@ -158,6 +158,11 @@ public class JobTests : Play
 		int bay = BayAt(CheckpointAt);
 		Assert.True(bay >= 0);
 		Assert.False(GameObject.Find("staticCar_" + bay));
+
+		// The new car's leg has its own clock: parked at once, its time part is near 0.
+		score = Game.score;
+		ParkAt(12);
+		Assert.InRange(Game.score - score, 500, 4500);
 	}
 
 	[Fact]

@@ -46,6 +46,21 @@ public class RuleTests : Play
 	}
 
 	[Fact]
+	public void DoorLegsTimePartIsMeasuredFromTheHandedOverCar()
+	{
+		StartRound();
+		Do(ParkAt(12), "wait 0.1");
+		// Waits for a time part of 50 (750 points) over the handed-over car's way to the door;
+		// life and the angle part at 84 add 3866.
+		float distance = Vector2.Distance(new Vector2(Car.position.x, Car.position.z), new Vector2(DoorAt.x, DoorAt.z));
+		int multiplier = new[] { 16, 17, 20, 14 }[Car.name[3] - '1'];
+		Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "wait {0}", 0.5f * multiplier * distance / 200f));
+		int score = Game.score;
+		ParkAt(84);
+		Assert.InRange(Game.score - score - 3866, 700, 800);
+	}
+
+	[Fact]
 	public void AnglePartIsHighestAtTheBandsMiddleAndFallsToItsEdges()
 	{
 		int at349 = DentedParkScore(349), at350 = DentedParkScore(350), at336 = DentedParkScore(336);
