@@ -150,30 +150,30 @@ public class Checkpoint : MonoBehaviour {
 
                 carpositionsStates[nNewCheckPoint] = CarsPositionStates.FREE;
                 GameObject carDestroyed = GameObject.Find("staticCar_" + nNewCheckPoint.ToString());
-                Transform destroyedWheels = carDestroyed.transform;
+                Transform carDestroyedTransform = carDestroyed.transform;
                 // Texture names follow "texCar<model>_<colour>", so Substring(3, 4) of "texCar2_3"
                 // gives "Car2". This loads the matching "staticCar2" prefab.
                 String tex_name = cf.followTransform.FindChild("Body").gameObject.renderer.material.GetTexture("_MainTex").name;
-                GameObject aux = (GameObject)Instantiate(Resources.Load<GameObject>("static" + tex_name.Substring(3, 4)));
-                aux.transform.position = cf.followTransform.position;
-                aux.transform.Translate(new Vector3(0, 0.4f, 0), Space.Self);
-                aux.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
-                aux.renderer.material.SetTexture("_MainTex", Resources.Load<Texture>(tex_name));
+                GameObject staticCopy = (GameObject)Instantiate(Resources.Load<GameObject>("static" + tex_name.Substring(3, 4)));
+                staticCopy.transform.position = cf.followTransform.position;
+                staticCopy.transform.Translate(new Vector3(0, 0.4f, 0), Space.Self);
+                staticCopy.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+                staticCopy.renderer.material.SetTexture("_MainTex", Resources.Load<Texture>(tex_name));
 
                 carpositionsStates[nCurrentTargetCarPosition] = CarsPositionStates.STATIC_CAR;
 
                 // The name follows the bay index, so later lookups and deleteParking can find this
                 // static copy.
-                aux.name = "staticCar_" + nCurrentTargetCarPosition.ToString();
+                staticCopy.name = "staticCar_" + nCurrentTargetCarPosition.ToString();
                 DestroyImmediate(cf.followTransform.gameObject);
 
                 tex_name = carDestroyed.renderer.material.GetTexture("_MainTex").name;
                 // The picked static car's texture gives the drivable prefab name. For example,
                 // "texCar4_1" loads "Car4".
                 GameObject carLoaded = (GameObject)Instantiate(Resources.Load<GameObject>(tex_name.Substring(3, 4)));
-                carLoaded.transform.position = destroyedWheels.position;
+                carLoaded.transform.position = carDestroyedTransform.position;
                 carLoaded.transform.Translate(new Vector3(0, 0.4f, 0), Space.Self);
-                carLoaded.transform.rotation = destroyedWheels.rotation;
+                carLoaded.transform.rotation = carDestroyedTransform.rotation;
                 carLoaded.transform.Rotate(0f, 90f, 0f);
                 carLoaded.transform.FindChild("Body").renderer.material.SetTexture("_MainTex", Resources.Load<Texture>(tex_name));
                 DestroyImmediate(carDestroyed);
@@ -219,14 +219,14 @@ public class Checkpoint : MonoBehaviour {
                 GameObject newpj = (GameObject)Instantiate(Resources.Load("Car" + index1.ToString()));
                 cf.followTransform = newpj.transform;
 
-                Transform CarAt3 = GameObject.Find("carAtDoor").transform;
-                newpj.transform.position = CarAt3.position;
-                newpj.transform.rotation = CarAt3.rotation;
+                Transform carAtDoor = GameObject.Find("carAtDoor").transform;
+                newpj.transform.position = carAtDoor.position;
+                newpj.transform.rotation = carAtDoor.rotation;
                 parkingDistance = Vector2.Distance(new Vector2(transform.position.x, transform.position.z), new Vector2(newpj.transform.position.x, newpj.transform.position.z));
                 parkingTime = 0f;
 
                 short index2 = (short)UnityEngine.Random.Range(1, 4);
-                (newpj.transform.FindChild("Body")).gameObject.renderer.material.SetTexture("_MainTex", Resources.Load<Texture>("texCar" + index1.ToString() + "_" + index2.ToString()));
+                newpj.transform.FindChild("Body").gameObject.renderer.material.SetTexture("_MainTex", Resources.Load<Texture>("texCar" + index1.ToString() + "_" + index2.ToString()));
 
                 targetArrow.GetComponent<ArrowNextDestiny>().UpdatePlayer(newpj.transform);
 
@@ -255,14 +255,14 @@ public class Checkpoint : MonoBehaviour {
             // The current car is whatever the camera follows. onCarParked updates that field
             // whenever it swaps cars.
             Transform playerTransform = GameObject.Find("Main Camera").GetComponent<CameraFollow>().followTransform;
-            Transform carAt3 = GameObject.Find("carAtDoor").transform;
+            Transform carAtDoor = GameObject.Find("carAtDoor").transform;
             Game.carlife = 100;
 
             switch (currentcarstate)
             {
                 case CurrentCarStates.FIRST:
-                    playerTransform.position = carAt3.position;
-                    playerTransform.rotation = carAt3.rotation;
+                    playerTransform.position = carAtDoor.position;
+                    playerTransform.rotation = carAtDoor.rotation;
                 
                     // The bay is marked before the static cars are placed, so
                     // placeStaticCarsInPlaces never puts a car on it.
@@ -294,14 +294,14 @@ public class Checkpoint : MonoBehaviour {
 
                     // The move is absolute (false) and goes to this trigger's current position,
                     // which is the bay.
-                    HOTween.To(playerTransform.transform, 0.1f, new TweenParms()
+                    HOTween.To(playerTransform, 0.1f, new TweenParms()
                         .Prop("position", transform.position, false)
                         .Ease(EaseType.EaseInOutQuad)
                         .OnStepComplete(new TweenDelegate.TweenCallback(onCarParked)));
                     // The bay position was already copied into the tween, since Vector3 is a value
                     // type. Moving the trigger to the door afterwards does not change where the
                     // car goes. The 90° turn makes OnTriggerStay use the reverse bands.
-                    transform.position = carAt3.position;
+                    transform.position = carAtDoor.position;
                     transform.Rotate(new Vector3(0,90,0));
 
                     parkingTime = 0f;
@@ -333,8 +333,8 @@ public class Checkpoint : MonoBehaviour {
                     
                     // The move is relative (true): x ends exactly at carAtDoor's x, y stays the
                     // same and z grows by 10.
-                    HOTween.To(playerTransform.transform, 1f, new TweenParms()
-                        .Prop("position", new Vector3(carAt3.transform.position.x - playerTransform.transform.position.x, 0, 10.0f), true)
+                    HOTween.To(playerTransform, 1f, new TweenParms()
+                        .Prop("position", new Vector3(carAtDoor.position.x - playerTransform.position.x, 0, 10.0f), true)
                         .Ease(EaseType.EaseOutQuad)
                         .OnStepComplete(new TweenDelegate.TweenCallback(onCarParked)));
                     // The door swings to z -66 while the car leaves. onCarParked turns it back.
@@ -443,7 +443,7 @@ public class Checkpoint : MonoBehaviour {
                 
 
                 // distance %
-                float hscorePerMaxDistance = (float)(multiplier * parkingDistance / 200f);
+                float hscorePerMaxDistance = multiplier * parkingDistance / 200f;
                 // Example for Car1: distance 50 gives 16 × 50 / 200 = 4. Then 3 s gives 75, adding
                 // 1125 points and 1.5 coins. The value is clamped to 0–123.
                 float timeCost = Mathf.Clamp(parkingTime * 100f / hscorePerMaxDistance, 0f, 123f);
@@ -458,51 +458,51 @@ public class Checkpoint : MonoBehaviour {
 
                 //angle %
                 float angleCost = 0f;
-                float maxAngle = 1f;
+                float midAngle = 1f;
                 float angleResult = 0f;
                 float minAngle = 0f;
-                float maxAngle2 = 0f;
+                float maxAngle = 0f;
                 // Reverse and forward parking use whichever band matched.
                 if (reverseParking && dir > 55 && dir < 114)
                 {
                     minAngle = 55f;
-                    maxAngle2 = 114f;
+                    maxAngle = 114f;
                 }
                 else if (reverseParking)
                 {
                     minAngle = 234f;
-                    maxAngle2 = 303f;
+                    maxAngle = 303f;
                 }
                 else if (dir < 25 && dir > 0)
                 {
                     minAngle = 0f;
-                    maxAngle2 = 25f;
+                    maxAngle = 25f;
                 }
                 else if (dir > 140 && dir < 202)
                 {
                     minAngle = 140f;
-                    maxAngle2 = 202f;
+                    maxAngle = 202f;
                 }
                 else if (dir > 334 && dir <= 365)
                 {
                     minAngle = 334f;
-                    maxAngle2 = 365f;
+                    maxAngle = 365f;
                 }
 
                 // Example: dir 10 in the 0–25 band gives a midpoint of 12.5. 10 is below it, so
                 // angleResult is 10 and angleCost is 80, adding 1600 points and 3.2 coins.
-                maxAngle = (minAngle + maxAngle2) / 2f;
+                midAngle = (minAngle + maxAngle) / 2f;
 
-                if (dir < maxAngle)
+                if (dir < midAngle)
                 {
                     angleResult = dir - minAngle;
                 }
-                else if (dir > maxAngle)
+                else if (dir > midAngle)
                 {
-                    angleResult = maxAngle2 - dir;
+                    angleResult = maxAngle - dir;
                 }
 
-                angleCost = angleResult * 100f / (maxAngle - minAngle);
+                angleCost = angleResult * 100f / (midAngle - minAngle);
 
                 score += (int)(angleCost * 2000 / 100);  // scorePerRCost
                 earningCoins += angleCost * 4 / 100;
