@@ -221,10 +221,10 @@ public class Parking : MonoBehaviour {
 	
 	void ChangeOutsideCarTexture(TweenEvent data)
 	{
-		GameObject obj = (GameObject)((object[])data.parms)[0];
+		GameObject obj = (GameObject)data.parms[0];
 		
 		short randomCarColor = (short)Random.Range(1,4);
-		obj.renderer.material.SetTexture("_MainTex", Resources.Load<Texture>("texCar"+((object[])data.parms)[1]+"_"+randomCarColor));
+		obj.renderer.material.SetTexture("_MainTex", Resources.Load<Texture>("texCar"+data.parms[1]+"_"+randomCarColor));
 	}	
 	
 	void stopMainMenuOutsideAnimation()
@@ -262,10 +262,10 @@ public class Parking : MonoBehaviour {
 		GameObject.Find("SunLight").GetComponent<Light>().enabled = Game.useSun;
 		
 		short carRandomModel = (short)Random.Range(1,4);
-		GameObject carFollowingll = (GameObject)Instantiate(Resources.Load<GameObject>("Car"+carRandomModel));
+		GameObject carFollowing = (GameObject)Instantiate(Resources.Load<GameObject>("Car"+carRandomModel));
 		
 		short carRandombodyColor = (short)Random.Range(1,4);
-		Transform carBody = carFollowingll.transform.FindChild("Body");
+		Transform carBody = carFollowing.transform.FindChild("Body");
 		if(carBody)
 			carBody.gameObject.renderer.material.SetTexture("_MainTex", Resources.Load<Texture>("texCar"+carRandomModel+"_"+carRandombodyColor));
 		
@@ -276,9 +276,9 @@ public class Parking : MonoBehaviour {
 		cf.turnSpeed = 1.0f;
 		
 		if(cf)
-			cf.followTransform = carFollowingll.transform;
+			cf.followTransform = carFollowing.transform;
 		
-		GameObject.Find("targetArrow").GetComponent<ArrowNextDestiny>().UpdatePlayer(carFollowingll.transform);
+		GameObject.Find("targetArrow").GetComponent<ArrowNextDestiny>().UpdatePlayer(carFollowing.transform);
 		
 		GameObject.Find("checkpoint").GetComponent<Checkpoint>().startGame();
 		
@@ -558,10 +558,10 @@ public class Parking : MonoBehaviour {
 		{
 			OnCarIsBroken();
 		}else if(cf && cf.followTransform && Game.carlife < 50){
-			Transform mo = cf.followTransform.FindChild("brokenEngineSmoke");
+			Transform engineSmoke = cf.followTransform.FindChild("brokenEngineSmoke");
 			
-			if(mo && mo.particleEmitter && !mo.particleEmitter.emit)
-				mo.particleEmitter.emit = true;
+			if(engineSmoke && engineSmoke.particleEmitter && !engineSmoke.particleEmitter.emit)
+				engineSmoke.particleEmitter.emit = true;
 		}
 		
 		// add PUNTOS and TIMErs
@@ -750,7 +750,7 @@ public class Parking : MonoBehaviour {
 			Application.ExternalEval("window.open('http://m.moregames.example/','_blank')");
 		}
 		else
-			Application.OpenURL(string.Format("http://m.moregames.example/"));
+			Application.OpenURL("http://m.moregames.example/");
 	}
 	
 	void updateTime()
