@@ -222,9 +222,9 @@ public class Menu : MonoBehaviour {
 
 	}
 	
-    private void CheckBtnTouches(Rect rectArea, string btnName) { int trackingId;
+    private void CheckBtnTouches(Rect rectArea, string btnName) {
 		int touchCount = Input.touchCount;
-		trackingId = (int)buttonStates[btnName];
+		int trackingId = (int)buttonStates[btnName];
 		for(int i=0; i < touchCount; i++) {
 			Touch t = Input.GetTouch(i);
             
@@ -234,8 +234,7 @@ public class Menu : MonoBehaviour {
 			}
 			
 			if(t.phase == TouchPhase.Began) {
-				Vector2 lt = t.position;
-                Vector2 pos = new Vector2(lt.x, Screen.height - t.position.y);
+                Vector2 pos = new Vector2(t.position.x, Screen.height - t.position.y);
 			 	if(rectArea.Contains(pos)) {
 					buttonStates[btnName] = t.fingerId;
                     Debug.Log(btnName + " touched");
